@@ -1,6 +1,7 @@
 using Godot;
 using System;
 using System.Collections.Generic;
+using CYLERIX;
 
 public partial class PlayerCharacter : CharacterBody2D, ICanBeHurt
 {
