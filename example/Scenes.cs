@@ -119,19 +119,22 @@ public static class Scenes
 		return cat;
 	}
 
-	/// <summary>The level: the player, a weapon, a treat, a checkpoint and cats, then the boss arena
+	/// <summary>The level: the player, two weapons, two treats, a checkpoint and cats, then the boss arena
 	/// around (6100, -500) behind its trigger.</summary>
 	private static Node BuildLevel()
 	{
 		var level = new Node2D { Name = "Level" };
 		var player = Add(level, BuildPlayer());
 
-		var weapon = Add(level, new WeaponPickup { Name = "WeaponPickup", Position = new Vector2(300, 0) });
-		weapon.Set("Title", "Stick");
-		weapon.Set("Sprite", Add(weapon, new Sprite2D { Texture = new Texture2D() }));
-		weapon.Set("Weapon", Melee);
-		var treat = Add(level, new InstantItemPickup { Name = "Treat", Position = new Vector2(300, 400) });
-		Add(treat, new PersistSound { Name = "TreatSound" });
+		foreach (var (title, y) in new[] { ("Stick", 0), ("Ball", -400) })
+		{
+			var weapon = Add(level, new WeaponPickup { Name = "WeaponPickup", Position = new Vector2(300, y) });
+			weapon.Set("Title", title);
+			weapon.Set("Sprite", Add(weapon, new Sprite2D { Texture = new Texture2D() }));
+			weapon.Set("Weapon", Melee);
+			var treat = Add(level, new InstantItemPickup { Name = "Treat", Position = new Vector2(-300, y) });
+			Add(treat, new PersistSound { Name = "TreatSound" });
+		}
 		var checkpoint = Add(level, new Checkpoint { Name = "Checkpoint", Position = new Vector2(700, 0) });
 		checkpoint.Set("_animationPlayer", Add(checkpoint, new AnimationPlayer()));
 
