@@ -21,9 +21,10 @@ public class Host
 			Quit |= Tree.RunFrame(Frame);
 	}
 
+	/// <summary>Runs frames until done, for 30 seconds at the most.</summary>
 	public void RunUntil(Func<bool> done)
 	{
-		while (!done())
+		for (var time = 0.0; !done() && time < 30; time += Frame)
 			Run(Frame);
 	}
 

@@ -148,7 +148,7 @@ public static class Scenes
 		butterBye.Set("_sprite", Add(butterBye, new AnimatedSprite2D()));
 		var shooter = Add(level, new Shooter { Name = "Shooter", Position = new Vector2(3000, -1500) });
 		shooter.Set("_projectile", Hairball);
-		shooter.Set("_pattern", new[] { new Vector3(0, 600, 0.25f), new Vector3(90, 600, 0.75f) });
+		shooter.Set("_pattern", new[] { new Vector3(0, 600, 0), new Vector3(90, 600, 0.5f) });
 		shooter.Set("_clockLength", 1f);
 
 		var music = Add(level, new AudioStreamPlayer { Name = "Music", Stream = new AudioStream() });
@@ -162,7 +162,7 @@ public static class Scenes
 		tail.Set("_attacker", boss);
 		tail.Set("_animationPlayer", Add(tail, new AnimationPlayer()));
 		tail.Set("_playerCharacter", player);
-		Add(tail, new TailSwipe { Name = "TailSwipe" });
+		tail.Set("_tailSwipe", Add(tail, new TailSwipe { Name = "TailSwipe" }));
 		boss.Set("_playerCharacter", player);
 		boss.Set("_head", head);
 		boss.Set("_headAnimationPlayer", Add(head, new AnimationPlayer()));

@@ -65,7 +65,7 @@ public partial class Main : Node
 
     private void PlayerHealthChanged(int newValue)
     {
-        if (newValue == 0)
+        if (newValue <= 0)
         {
             GetTree().Paused = true;
         }

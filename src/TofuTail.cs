@@ -5,6 +5,7 @@ public partial class TofuTail : Node2D
     [Export] private Node _attacker;
     [Export] private AnimationPlayer _animationPlayer;
     [Export] private PlayerCharacter _playerCharacter;
+    [Export] private TailSwipe _tailSwipe;
 
     private TailState _tailState;
     private double _swipeCooldown = 5f;
@@ -20,6 +21,7 @@ public partial class TofuTail : Node2D
     public override void _Ready()
     {
         _tailState = TailState.Idle;
+        _tailSwipe.Attacker = _attacker as ICanBeHurt;
         _animationPlayer.Play(TailState.Idle.ToString());
     }
 

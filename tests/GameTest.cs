@@ -21,5 +21,14 @@ public abstract class GameTest
 		}
 	}
 
+	/// <summary>A thrown hairball, with no attacker, that touches the body.</summary>
+	protected RigidBodyAttack Hit(Node body)
+	{
+		var hairball = Scenes.Hairball.Instantiate<RigidBodyAttack>();
+		Game.Tree.CurrentScene.AddChild(hairball);
+		Host.Touch(hairball, body);
+		return hairball;
+	}
+
 	protected static T Child<T>(Node parent) => parent.GetChildren().OfType<T>().FirstOrDefault();
 }

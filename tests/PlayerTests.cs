@@ -145,23 +145,16 @@ public class PlayerTests : GameTest
 	public void HitsHurtWithInvulnerabilityAndDeathPausesAllButMain()
 	{
 		var bar = (ColorRect)Main.Instance.HUD.GetNode("PlayerHealthBar/HealthBar");
-		void Hit()
-		{
-			var hairball = Scenes.Hairball.Instantiate<RigidBodyAttack>();
-			Game.Tree.CurrentScene.AddChild(hairball);
-			Host.Touch(hairball, Player);
-		}
-
-		Hit();
+		Hit(Player);
 		Assert.Equal(4, Player.CurrentHealth);
 		Assert.Equal(0.8f, bar.Scale.X);
 		Game.Run(1);
-		Hit();
+		Hit(Player);
 		Assert.Equal(4, Player.CurrentHealth);
 
 		Game.Run(1.1);
 		Player.CurrentHealth = 1;
-		Hit();
+		Hit(Player);
 		Assert.True(Game.Tree.Paused);
 		var at = Player.GlobalPosition;
 		Game.Hold("right", 0.5);
