@@ -8,7 +8,7 @@ namespace Godot
 {
     public class Node : GodotObject
     {
-        public enum ProcessModeEnum { Inherit, Pausable, Always }
+        public enum ProcessModeEnum { Inherit, Always }
 
         public new class SignalName : GodotObject.SignalName
         {

@@ -139,9 +139,7 @@ namespace Godot
 
     public class AudioStreamPlayer2D : Node2D
     {
-        public bool Playing { get; private set; }
-
-        public void Play() => Playing = true;
+        public void Play() { }
     }
 
     public class AnimationPlayer : Node
