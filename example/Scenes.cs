@@ -50,12 +50,12 @@ public static class Scenes
 	private static Node BuildHUD()
 	{
 		var hud = new HUD { Name = "HUD" };
-		foreach (var name in new[] { "PlayerHealthBar", "BossHealthBar" })
+		foreach (var (name, export) in new[] { ("PlayerHealthBar", "_playerHealthBar"), ("BossHealthBar", "_bossHealthBar") })
 		{
 			var bar = Add(hud, new HealthBar { Name = name });
 			bar.Set("_previousHealthBar", Add(bar, new ColorRect { Name = "PreviousHealthBar" }));
 			bar.Set("_healthBar", Add(bar, new ColorRect { Name = "HealthBar" }));
-			hud.Set(name == "PlayerHealthBar" ? "_playerHealthBar" : "_bossHealthBar", bar);
+			hud.Set(export, bar);
 		}
 		return hud;
 	}

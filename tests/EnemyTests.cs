@@ -97,11 +97,8 @@ public class EnemyTests : GameTest
 	public void RigidBodyAttackSparesItsAttackerHurtsOthersAndExpires()
 	{
 		var cat = Game.Level<BadCat>("BadCat");
-		var hairball = Scenes.Hairball.Instantiate<RigidBodyAttack>();
-		hairball.Attacker = cat;
-		Game.Tree.CurrentScene.AddChild(hairball);
-		var unused = Scenes.Hairball.Instantiate<RigidBodyAttack>();
-		Game.Tree.CurrentScene.AddChild(unused);
+		var hairball = Throw(cat);
+		var unused = Throw();
 
 		Assert.Contains(cat, hairball.GetCollisionExceptions());
 		Host.Touch(hairball, cat);
@@ -227,9 +224,8 @@ public class EnemyTests : GameTest
 	public void AHitBelowZeroHealthStillKillsThePlayer()
 	{
 		Player.CurrentHealth = 1;
-		var hairball = Scenes.Hairball.Instantiate<RigidBodyAttack>();
+		var hairball = Throw();
 		hairball.Set(nameof(RigidBodyAttack.Damage), 2);
-		Game.Tree.CurrentScene.AddChild(hairball);
 		Host.Touch(hairball, Player);
 		Assert.True(Game.Tree.Paused);
 	}

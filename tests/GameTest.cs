@@ -21,14 +21,18 @@ public abstract class GameTest
 		}
 	}
 
-	/// <summary>A thrown hairball, with no attacker, that touches the body.</summary>
-	protected RigidBodyAttack Hit(Node body)
+	/// <summary>A hairball thrown into the level, its attacker set before it enters as a thrower
+	/// sets it.</summary>
+	protected RigidBodyAttack Throw(ICanBeHurt attacker = null)
 	{
 		var hairball = Scenes.Hairball.Instantiate<RigidBodyAttack>();
+		hairball.Attacker = attacker;
 		Game.Tree.CurrentScene.AddChild(hairball);
-		Host.Touch(hairball, body);
 		return hairball;
 	}
+
+	/// <summary>A thrown hairball, with no attacker, that touches the body.</summary>
+	protected void Hit(Node body) => Host.Touch(Throw(), body);
 
 	protected static T Child<T>(Node parent) => parent.GetChildren().OfType<T>().FirstOrDefault();
 }
