@@ -40,6 +40,14 @@ public partial class BasicGun : Node2D
 		_currentClock += delta;
 		if (_currentClock > _clockLength)
 		{
+			// Entries from the previous time up to the clock length still belong to the cycle that ends here.
+			foreach (var vector in _pattern)
+			{
+				if (previousClock <= vector.Z && _clockLength >= vector.Z)
+				{
+					Shoot(vector.X, vector.Y);
+				}
+			}
 			if (!Enabled)
 			{
 				_currentClock = 0;

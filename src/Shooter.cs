@@ -44,10 +44,11 @@ public partial class Shooter : Sprite2D
         var prevClock = _currentClock;
         _currentClock = prevClock + delta;
 
-        // On wrap, both ends shift back together so the window stays one frame wide, e.g. length
-        // 2, 1.9 + 0.2 gives the window -0.1 to 0.1.
+        // On wrap, the entries up to the clock length fire first, then both ends shift back together,
+        // e.g. length 2, 1.9 + 0.2 checks 1.9 to 2, then the window -0.1 to 0.1.
         if (_currentClock > _clockLength)
         {
+            CheckPattern(prevClock, _clockLength);
             prevClock -= _clockLength;
             _currentClock -= _clockLength;
         }

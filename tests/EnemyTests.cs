@@ -19,6 +19,13 @@ public class EnemyTests : GameTest
 		Game.Run(Host.Frame);
 	}
 
+	/// <summary>Frames as long as a stalled game gives them; each entry still fires once a cycle.</summary>
+	private void SlowFrames(int count, double delta)
+	{
+		for (var frame = 0; frame < count; frame++)
+			Game.Tree.RunFrame(delta);
+	}
+
 	[Fact]
 	public void BadCatWakesWigglesPouncesAndIsStunnedThenFreedByHits()
 	{
@@ -69,8 +76,11 @@ public class EnemyTests : GameTest
 		var shot = Child<RigidBodyAttack>(cat);
 		Assert.Same(cat, shot.Attacker);
 		Assert.Equal(-800, shot.LinearVelocity.X, 0.1f);
-		Player.GlobalPosition = cat.GlobalPosition + new Vector2(-2000, 0);
 		var before = cat.GetChildren();
+		SlowFrames(4, 0.75);
+		Assert.Equal(3, cat.GetChildren().Except(before).OfType<RigidBodyAttack>().Count());
+		Player.GlobalPosition = cat.GlobalPosition + new Vector2(-2000, 0);
+		before = cat.GetChildren();
 		Game.Run(2);
 		Assert.False(gun.Enabled);
 		Assert.Empty(cat.GetChildren().Except(before).OfType<RigidBodyAttack>());
@@ -91,6 +101,9 @@ public class EnemyTests : GameTest
 		Assert.Equal(4, shots.Count);
 		Assert.Equal(2, shots.Count(shot => shot.LinearVelocity.Y < -599));
 		Assert.Equal(2, shots.Count(shot => shot.LinearVelocity.X > 599));
+		before = level.GetChildren();
+		SlowFrames(4, 0.75);
+		Assert.Equal(6, level.GetChildren().Except(before).OfType<RigidBodyAttack>().Count());
 	}
 
 	[Fact]
