@@ -15,10 +15,10 @@ public class Host
 
 	public T Level<T>(string path) where T : Node => (T)Tree.CurrentScene.GetNode(path);
 
-	public void Run(double seconds)
+	public void Run(double seconds, double frame = Frame)
 	{
-		for (var time = 0.0; time < seconds - Frame / 2; time += Frame)
-			Quit |= Tree.RunFrame(Frame);
+		for (var time = 0.0; time < seconds - frame / 2; time += frame)
+			Quit |= Tree.RunFrame(frame);
 	}
 
 	/// <summary>Runs frames until done, for 30 seconds at the most.</summary>

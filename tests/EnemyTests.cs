@@ -19,13 +19,6 @@ public class EnemyTests : GameTest
 		Game.Run(Host.Frame);
 	}
 
-	/// <summary>Frames as long as a stalled game gives them; each entry still fires once a cycle.</summary>
-	private void SlowFrames(int count, double delta)
-	{
-		for (var frame = 0; frame < count; frame++)
-			Game.Tree.RunFrame(delta);
-	}
-
 	[Fact]
 	public void BadCatWakesWigglesPouncesAndIsStunnedThenFreedByHits()
 	{
@@ -77,7 +70,7 @@ public class EnemyTests : GameTest
 		Assert.Same(cat, shot.Attacker);
 		Assert.Equal(-800, shot.LinearVelocity.X, 0.1f);
 		var before = cat.GetChildren();
-		SlowFrames(4, 0.75);
+		Game.Run(3, 0.75);
 		Assert.Equal(3, cat.GetChildren().Except(before).OfType<RigidBodyAttack>().Count());
 		Player.GlobalPosition = cat.GlobalPosition + new Vector2(-2000, 0);
 		before = cat.GetChildren();
@@ -102,7 +95,7 @@ public class EnemyTests : GameTest
 		Assert.Equal(2, shots.Count(shot => shot.LinearVelocity.Y < -599));
 		Assert.Equal(2, shots.Count(shot => shot.LinearVelocity.X > 599));
 		before = level.GetChildren();
-		SlowFrames(4, 0.75);
+		Game.Run(3, 0.75);
 		Assert.Equal(6, level.GetChildren().Except(before).OfType<RigidBodyAttack>().Count());
 	}
 
