@@ -13,7 +13,7 @@ public partial class Checkpoint : Area2D
 			{
 				_animationPlayer.Play("Saved");
 				// Runs on every entry, so re-entering replays the animation and saves again.
-				player.CurrentHealth = 5;
+				player.CurrentHealth = PlayerCharacter.MaxHealth;
 				Main.Instance.SaveState();
 			}
 		};
