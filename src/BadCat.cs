@@ -94,7 +94,7 @@ public partial class BadCat : CharacterBody2D, ICanBeHurt
         {
             return;
         }
-        var direction = (int)Mathf.Sign(_moveDirection.X);
+        var direction = Mathf.Sign(_moveDirection.X);
         if (direction != 0)
         {
             _sprite!.Scale = new Vector2(direction, 1);

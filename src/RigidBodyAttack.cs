@@ -1,5 +1,4 @@
 using Godot;
-using CYLERIX;
 
 public partial class RigidBodyAttack : RigidBody2D, IAttack
 {

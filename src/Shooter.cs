@@ -39,7 +39,7 @@ public partial class Shooter : Sprite2D
                     Shoot(p.X, p.Y);
                 }
             }
-        };
+        }
 
         var prevClock = _currentClock;
         _currentClock = prevClock + delta;

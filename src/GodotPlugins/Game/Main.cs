@@ -12,12 +12,10 @@ namespace GodotPlugins.Game
         {
             try
             {
-                DllImportResolver loadUnmanagedDllCalleeHandler = new DllImportResolver(new GodotDllImportResolver(godotDllHandle).OnResolveDllImport);
-
                 // The resolver must be registered before NativeFuncs.Initialize or any other
                 // interop call, because the GodotSharp assembly's DllImports resolve through it to
                 // the already-loaded engine library handle.
-                NativeLibrary.SetDllImportResolver(typeof(global::Godot.GodotObject).Assembly, loadUnmanagedDllCalleeHandler);
+                NativeLibrary.SetDllImportResolver(typeof(global::Godot.GodotObject).Assembly, new GodotDllImportResolver(godotDllHandle).OnResolveDllImport);
 
                 NativeFuncs.Initialize(unmanagedCallbacks, unmanagedCallbacksSize);
 
